@@ -8,6 +8,7 @@ namespace Pac_Man
     {
         static void Main()
         {
+        start:
             try
             {
                 Console.Clear();
@@ -97,10 +98,8 @@ namespace Pac_Man
                             break;
 
                         case ConsoleKey.End:
-                            // The game restarts by calling Main again, which asks for a new file
-                            // name.
-                            Main();
-                            break;
+                            // The game restarts from the top, which asks for a new file name.
+                            goto start;
                     }
                     // The goal check runs after every key, including keys that did not move the
                     // player, so a level whose start equals the goal counts as won on the first
@@ -110,15 +109,16 @@ namespace Pac_Man
                         Console.Clear();
                         Console.WriteLine("VYHRÁL JSI !");
                         Console.ReadLine();
+                        return;
                     }
                     // This runs after the goal check, so spending the last energy unit on the goal
-                    // square shows the win message first.
+                    // square counts as a win.
                     if (E < 1)
                     {
                         Console.Clear();
                         Console.WriteLine("Prohrál jsi, po stisku klávesy to zkus znovu ! ");
                         Console.ReadLine();
-                        Main();
+                        goto start;
                     }
 
                     Console.Clear();
@@ -126,12 +126,12 @@ namespace Pac_Man
             }
             catch (Exception)
             {
-                // Any failure lands here and starts over through Main. This covers a missing file,
+                // Any failure lands here and starts over from the top. This covers a missing file,
                 // bad JSON, a missing key or a non-numeric value.
                 Console.Clear();
                 Console.WriteLine("CHYBA !, po stisku klávesy Enter, vyber soubor bez chyby !");
                 Console.ReadLine();
-                Main();
+                goto start;
             }
         }
     }

@@ -14,6 +14,7 @@ namespace Pac_Man.Tests
         readonly string dir = Directory.CreateTempSubdirectory().FullName;
         readonly StringBuilder screen = new StringBuilder();
         readonly Process process;
+        readonly Task reader;
         int seen;
 
         public Game()
@@ -28,7 +29,7 @@ namespace Pac_Man.Tests
             };
             info.Environment["TERM"] = "xterm";
             process = Process.Start(info);
-            Task.Run(() =>
+            reader = Task.Run(() =>
             {
                 var buffer = new char[4096];
                 int n;
@@ -60,6 +61,16 @@ namespace Pac_Man.Tests
             process.StandardInput.Write(keys);
             process.StandardInput.Flush();
             return Expect(text);
+        }
+
+        // Sends keys and waits for the game to end; returns what it showed after the last Expect.
+        public string Exit(string keys)
+        {
+            process.StandardInput.Write(keys);
+            process.StandardInput.Flush();
+            if (!reader.Wait(TimeSpan.FromSeconds(30)))
+                throw new TimeoutException("The game did not end: " + screen);
+            lock (screen) return screen.ToString(seen, screen.Length - seen);
         }
 
         public void Dispose()

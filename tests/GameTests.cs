@@ -36,13 +36,16 @@ namespace Pac_Man.Tests
             Assert.Contains("X: 2 Y: 1", game.Step(Game.Up, "energie je : 4"));
         }
 
-        [Fact]
-        public void ReachingGoalWins()
+        [Theory]
+        [InlineData("E:5")]
+        [InlineData("E:3")]
+        public void ReachingGoalWinsAndEndsGame(string energy)
         {
-            using var game = Play(Level);
-            game.Step(Game.Right, "energie je : 4");
-            game.Step(Game.Right, "energie je : 3");
+            using var game = Play(Level.Replace("E:5", energy));
+            game.Step(Game.Right, "X: 2 Y: 1");
+            game.Step(Game.Right, "X: 3 Y: 1");
             game.Step(Game.Down, "VYHRÁL JSI !");
+            Assert.DoesNotContain("Prohrál", game.Exit("\r"));
         }
 
         [Fact]
