@@ -8,7 +8,7 @@ namespace Pac_Man
     {
         static void Main()
         {
-        start:
+        restart:
             try
             {
                 Console.Clear();
@@ -99,7 +99,7 @@ namespace Pac_Man
 
                         case ConsoleKey.End:
                             // The game restarts from the top, which asks for a new file name.
-                            goto start;
+                            goto restart;
                     }
                     // The goal check runs after every key, including keys that did not move the
                     // player, so a level whose start equals the goal counts as won on the first
@@ -118,7 +118,7 @@ namespace Pac_Man
                         Console.Clear();
                         Console.WriteLine("Prohrál jsi, po stisku klávesy to zkus znovu ! ");
                         Console.ReadLine();
-                        goto start;
+                        goto restart;
                     }
 
                     Console.Clear();
@@ -131,7 +131,7 @@ namespace Pac_Man
                 Console.Clear();
                 Console.WriteLine("CHYBA !, po stisku klávesy Enter, vyber soubor bez chyby !");
                 Console.ReadLine();
-                goto start;
+                goto restart;
             }
         }
     }
