@@ -19,14 +19,14 @@ namespace Pac_Man
                 JObject json = JObject.Parse(text);
                 JToken sirka = json["SIRKA"];
                 JToken vyska = json["VYSKA"];
-                JToken startvacka = json["START"];
-                JToken x = startvacka["X"];
-                JToken y = startvacka["Y"];
-                JToken cilvacka = json["CIL"];
-                JToken cilx = cilvacka["X"];
-                JToken cily = cilvacka["Y"];
+                JToken start = json["START"];
+                JToken x = start["X"];
+                JToken y = start["Y"];
+                JToken cil = json["CIL"];
+                JToken cilx = cil["X"];
+                JToken cily = cil["Y"];
                 // Energy is read from inside the START object, not from the top level.
-                JToken energie = startvacka["E"];
+                JToken energie = start["E"];
                 JToken plan = json["PLAN"];
 
                 int X = Convert.ToInt32(x);
