@@ -13,7 +13,6 @@ namespace Pac_Man
             {
                 Console.Clear();
                 Console.WriteLine("Zadej jméno souboru s příponou, a soubor dej do složky \\PAC Man\\Pac Man\\Bin\\debug, když budete chtít načíst v průběhu hry jiný soubor klikněte na klávesu END, pohybuje se kurzorovými šipkami ");
-                var key = new ConsoleKeyInfo();
                 string path = Console.ReadLine();
                 string text = File.ReadAllText(path);
                 JObject json = JObject.Parse(text);
@@ -55,7 +54,7 @@ namespace Pac_Man
                     Console.WriteLine("Stav energie je : " + E);
 
                     // Passing true keeps the pressed key from being echoed over the grid.
-                    key = Console.ReadKey(true);
+                    var key = Console.ReadKey(true);
                     switch (key.Key)
                     {
                         case ConsoleKey.UpArrow:
